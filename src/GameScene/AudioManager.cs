@@ -62,11 +62,11 @@ namespace RocketMan.GameScene
         }
         private void Update()
         {
-            if (_player.State == PlayerState.Moving && !rocketPackSource.isPlaying)
+            if (_player.State == PlayerState.Flying && !rocketPackSource.isPlaying)
             {
                 rocketPackSource.Play();
             }
-            else if (_player.State != PlayerState.Moving && rocketPackSource.isPlaying && !_isFadingRocketPack)
+            else if (_player.State != PlayerState.Flying && rocketPackSource.isPlaying && !_isFadingRocketPack)
             {
                 // A short fade avoids an audible click when the jetpack loop stops abruptly.
                 StartCoroutine(VolumeFade(rocketPackSource, 0.0f, 0.05f));

@@ -1,5 +1,5 @@
 using RocketMan.Common;
-using RocketMan.Common.RocketManWebService;
+using static RocketMan.Common.RocketManWebService;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

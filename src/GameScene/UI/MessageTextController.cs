@@ -22,9 +22,8 @@ namespace RocketMan.GameScene.UI
         // Setup the event handlers for in game events.
         private void Awake()
         {
-            // Expired power-ups are not registered here, so OnPowerUpExpired is never called from
-            // this class.
             EventManager.RegisterListener(RocketManEventType.PowerUpCollected, this.OnPowerUpCollected);
+            EventManager.RegisterListener(RocketManEventType.PowerUpExpired, this.OnPowerUpExpired);
             EventManager.RegisterListener(RocketManEventType.WindStartedBlowing, this.OnWindStartedBlowing);
             this.ClearMessage();
         }
@@ -33,6 +32,7 @@ namespace RocketMan.GameScene.UI
         private void OnDestroy()
         {
             EventManager.UnregisterListener(RocketManEventType.PowerUpCollected, this.OnPowerUpCollected);
+            EventManager.UnregisterListener(RocketManEventType.PowerUpExpired, this.OnPowerUpExpired);
             EventManager.UnregisterListener(RocketManEventType.WindStartedBlowing, this.OnWindStartedBlowing);
         }
 
