@@ -16,7 +16,7 @@ namespace RocketMan.Host
 
         public static void Main()
         {
-            Scenes.Register();
+            SceneBuilders.Register();
             Engine.Log += Console.WriteLine;
             Engine.Start(RocketMan.Common.Scenes.MAIN_MENU);
             Console.WriteLine(HELP);

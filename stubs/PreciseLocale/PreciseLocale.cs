@@ -10,6 +10,9 @@ public static class PreciseLocale
 {
     private static bool IsInvariant => CultureInfo.CurrentCulture.Name == string.Empty;
 
+    /// <summary>
+    /// Null when the culture has no region, as with the invariant culture.
+    /// </summary>
     private static RegionInfo Region
     {
         get
@@ -20,7 +23,7 @@ public static class PreciseLocale
             }
             catch (ArgumentException)
             {
-                return new RegionInfo("US");
+                return null;
             }
         }
     }
@@ -37,16 +40,16 @@ public static class PreciseLocale
 
     public static string GetRegion()
     {
-        return Region.TwoLetterISORegionName;
+        return Region?.TwoLetterISORegionName ?? "US";
     }
 
     public static string GetCurrencyCode()
     {
-        return Region.ISOCurrencySymbol;
+        return Region?.ISOCurrencySymbol ?? "USD";
     }
 
     public static string GetCurrencySymbol()
     {
-        return Region.CurrencySymbol;
+        return Region?.CurrencySymbol ?? "$";
     }
 }

@@ -19,7 +19,7 @@ using MenuUIManager = RocketMan.MainMenuScene.UIManager;
 
 namespace RocketMan.Host
 {
-    public static class Scenes
+    public static class SceneBuilders
     {
         public static void Register()
         {
