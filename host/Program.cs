@@ -91,7 +91,7 @@ namespace RocketMan.Host
             return new string[0];
         }
 
-        /// <summary>Each active object with an enabled Text, a Button or a SpriteRenderer.</summary>
+        /// <summary>Each active object with an enabled Text, a Button, an Image or a SpriteRenderer.</summary>
         public static IEnumerable<string> Show()
         {
             foreach (var go in Engine.SceneObjects.Where(g => g.activeInHierarchy).ToList())
@@ -99,6 +99,7 @@ namespace RocketMan.Host
                 var text = go.GetComponent<Text>();
                 var button = go.GetComponent<Button>();
                 var sprite = go.GetComponent<SpriteRenderer>();
+                var image = go.GetComponent<Image>();
                 if (button != null)
                 {
                     yield return $"{go.name} [{go.GetComponentInChildren<Text>()?.text}] {(button.interactable ? "clickable" : "disabled")}";
@@ -106,6 +107,10 @@ namespace RocketMan.Host
                 else if (text != null && text.enabled && go.transform.parent?.GetComponent<Button>() == null)
                 {
                     yield return $"{go.name}: {text.text.Replace("\n", " / ")}";
+                }
+                else if (image != null && image.enabled)
+                {
+                    yield return $"{go.name} (image{(image.sprite == null ? "" : " " + image.sprite.name)})";
                 }
                 else if (sprite != null && sprite.enabled)
                 {
