@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using RocketMan.Common;
+using RocketMan.GameScene.GamePlay;
 using RocketMan.Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,6 +66,55 @@ namespace RocketMan.Tests
 
         protected static IEnumerable<GameObject> Named(string name) =>
             Engine.SceneObjects.Where(g => g.name == name && g.activeInHierarchy);
+
+        protected static GameObject Player => Find("Player");
+
+        /// <summary>Runs that many frames (1/60 s each).</summary>
+        protected void Frames(int count) => Do(FormattableString.Invariant($"wait {count / 60f}"));
+
+        /// <summary>Puts a power-up of that type on the player, as if flown into, and lets it be collected.</summary>
+        protected void Collect(PowerUpType type)
+        {
+            var prefab = Find("PowerUpManager").GetComponent<PowerUpManager>().powerUpPrefabs
+                .First(p => p.GetComponent<PowerUpController>().type == type);
+            UnityEngine.Object.Instantiate(prefab, Player.transform.position, Quaternion.identity);
+            Frames(3);
+        }
+
+        /// <summary>Keeps the player flying at the top, unharmed, for the next 10 s: unlimited fuel, invincibility, Z held.</summary>
+        protected void KeepFlying()
+        {
+            Collect(PowerUpType.UnlimitedFuel);
+            Collect(PowerUpType.Invincibility);
+            Do("press Z");
+        }
+
+        /// <summary>Keeps the player flying (KeepFlying every 8 s) in 0.1 s steps until done, or for that many seconds.</summary>
+        protected void FlyUntil(Func<bool> done, float seconds)
+        {
+            for (var step = 0; !done() && step < seconds * 10; step++)
+            {
+                if (step % 80 == 0)
+                {
+                    KeepFlying();
+                }
+                Do("wait 0.1");
+            }
+        }
+
+        /// <summary>The first number in an object's text ("Fuel: 075" gives 75).</summary>
+        protected static float Number(string name) =>
+            float.Parse(System.Text.RegularExpressions.Regex.Match(TextOf(name), @"\d+(\.\d+)?").Value, System.Globalization.CultureInfo.InvariantCulture);
+
+        /// <summary>Runs 0.1 s steps until the condition holds, failing after that many seconds.</summary>
+        protected void WaitFor(Func<bool> condition, float seconds)
+        {
+            for (var waited = 0f; !condition() && waited < seconds; waited += 0.1f)
+            {
+                Do("wait 0.1");
+            }
+            Assert.True(condition(), $"not reached in {seconds} s");
+        }
     }
 
     /// <summary>The stand-in score service, started in-process on a free localhost port.</summary>
@@ -84,6 +137,36 @@ namespace RocketMan.Tests
                 }
                 return _url;
             }
+        }
+
+        private static readonly HttpClient _client = new HttpClient();
+
+        /// <summary>POSTs a JSON body to a path of the service at baseUrl; returns the answer's JSON.</summary>
+        public static JsonElement Post(string baseUrl, string path, object body)
+        {
+            var response = _client.PostAsJsonAsync(baseUrl + path, body).GetAwaiter().GetResult();
+            response.EnsureSuccessStatusCode();
+            return response.Content.ReadFromJsonAsync<JsonElement>().GetAwaiter().GetResult();
+        }
+    }
+
+    /// <summary>A fresh, empty score service on a free localhost port, stopped on Dispose.</summary>
+    public sealed class FreshScoreServer : IDisposable
+    {
+        private readonly WebApplication _app = ScoreService.Create(new[] { "--urls", "http://127.0.0.1:0" });
+
+        public FreshScoreServer()
+        {
+            _app.StartAsync().GetAwaiter().GetResult();
+            Url = _app.Urls.First() + "/";
+        }
+
+        public string Url { get; }
+
+        public void Dispose()
+        {
+            _app.StopAsync().GetAwaiter().GetResult();
+            ((IDisposable)_app).Dispose();
         }
     }
 }
