@@ -12,8 +12,6 @@ namespace RocketMan.Host
     {
         private const string HELP = "commands: click NAME | press KEY | release KEY | touch X Y | lift | tilt X | wait SECONDS | show | help | quit";
 
-        private static readonly List<Vector2> _fingers = new List<Vector2>();
-
         public static void Main()
         {
             SceneBuilders.Register();
@@ -47,11 +45,10 @@ namespace RocketMan.Host
                         Input.SetKey(Enum.Parse<KeyCode>(words[1]), words[0] == "press");
                         return new string[0];
                     case "touch":
-                        _fingers.Add(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
-                        Input.SetTouches(_fingers.ToArray());
+                        var finger = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                        Input.SetTouches(Input.touches.Select(t => t.position).Append(finger).ToArray());
                         return new string[0];
                     case "lift":
-                        _fingers.Clear();
                         Input.SetTouches();
                         return new string[0];
                     case "tilt":

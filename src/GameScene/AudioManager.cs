@@ -62,7 +62,7 @@ namespace RocketMan.GameScene
         }
         private void Update()
         {
-            if (_player.State == PlayerState.Flying && !rocketPackSource.isPlaying)
+            if (_player.State == PlayerState.Flying && !rocketPackSource.isPlaying && GameManager.State != GameState.Paused)
             {
                 rocketPackSource.Play();
             }

@@ -21,7 +21,7 @@ namespace RocketMan.Tests
     /// Drives the scenes as the host builds them, through the engine stand-in's loop and the host's
     /// typed commands; the log lines ("♪ clip", "scene: NAME", "error: ...") are kept in Log.
     /// </summary>
-    public abstract class Harness
+    public abstract class Harness : IDisposable
     {
         protected readonly List<string> Log = new List<string>();
 
@@ -35,6 +35,11 @@ namespace RocketMan.Tests
             Engine.Log += Log.Add;
             PlayerPrefs.DeleteAll();
             RocketManWebService.BaseUrl = ScoreServer.Unreachable;
+        }
+
+        public void Dispose()
+        {
+            Engine.Log -= Log.Add;
         }
 
         protected void Load(string scene)
@@ -72,20 +77,26 @@ namespace RocketMan.Tests
         /// <summary>Runs that many frames (1/60 s each).</summary>
         protected void Frames(int count) => Do(FormattableString.Invariant($"wait {count / 60f}"));
 
-        /// <summary>Puts a power-up of that type on the player, as if flown into, and lets it be collected.</summary>
-        protected void Collect(PowerUpType type)
+        /// <summary>
+        /// Puts power-ups of those types on the player, as if flown into; they are collected together at the next
+        /// physics step, then two more frames let the game use them.
+        /// </summary>
+        protected void Collect(params PowerUpType[] types)
         {
-            var prefab = Find("PowerUpManager").GetComponent<PowerUpManager>().powerUpPrefabs
-                .First(p => p.GetComponent<PowerUpController>().type == type);
-            UnityEngine.Object.Instantiate(prefab, Player.transform.position, Quaternion.identity);
-            Frames(3);
+            var prefabs = Find("PowerUpManager").GetComponent<PowerUpManager>().powerUpPrefabs;
+            var clones = types.Select(type => UnityEngine.Object.Instantiate(
+                prefabs.First(p => p.GetComponent<PowerUpController>().type == type), Player.transform.position, Quaternion.identity)).ToList();
+            for (var i = 0; i < 3 && clones.Any(Engine.SceneObjects.Contains); i++)
+            {
+                Frames(1);
+            }
+            Frames(2);
         }
 
         /// <summary>Keeps the player flying at the top, unharmed, for the next 10 s: unlimited fuel, invincibility, Z held.</summary>
         protected void KeepFlying()
         {
-            Collect(PowerUpType.UnlimitedFuel);
-            Collect(PowerUpType.Invincibility);
+            Collect(PowerUpType.UnlimitedFuel, PowerUpType.Invincibility);
             Do("press Z");
         }
 
@@ -117,27 +128,11 @@ namespace RocketMan.Tests
         }
     }
 
-    /// <summary>The stand-in score service, started in-process on a free localhost port.</summary>
+    /// <summary>Addresses and calls for the stand-in score service.</summary>
     public static class ScoreServer
     {
         /// <summary>A local address where nothing listens.</summary>
         public const string Unreachable = "http://127.0.0.1:9/";
-
-        private static string _url;
-
-        public static string Url
-        {
-            get
-            {
-                if (_url == null)
-                {
-                    var app = ScoreService.Create(new[] { "--urls", "http://127.0.0.1:0" });
-                    app.StartAsync().GetAwaiter().GetResult();
-                    _url = app.Urls.First() + "/";
-                }
-                return _url;
-            }
-        }
 
         private static readonly HttpClient _client = new HttpClient();
 
