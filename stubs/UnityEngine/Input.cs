@@ -9,12 +9,9 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None,
         Space,
         LeftArrow,
         RightArrow,
-        UpArrow,
-        DownArrow,
         X,
         Z
     }

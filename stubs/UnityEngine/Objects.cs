@@ -56,7 +56,6 @@ namespace UnityEngine
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
 
         internal void Attach(Component component)
         {
