@@ -1,5 +1,6 @@
 // Part of the engine stand-in: the web client (sent synchronously) and JSON of [Serializable] fields.
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -38,6 +39,7 @@ namespace UnityEngine.Networking
     {
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private readonly HttpRequestMessage _message;
+        private readonly List<(string name, string value)> _headers = new List<(string, string)>();
 
         public UnityWebRequest(string url, string method)
         {
@@ -55,30 +57,19 @@ namespace UnityEngine.Networking
         public bool isHttpError { get; private set; }
         public string error { get; private set; }
 
-        public void SetRequestHeader(string name, string value)
-        {
-            if (!_message.Headers.TryAddWithoutValidation(name, value))
-            {
-                _message.Content ??= new ByteArrayContent(new byte[0]);
-                _message.Content.Headers.Remove(name);
-                _message.Content.Headers.TryAddWithoutValidation(name, value);
-            }
-        }
+        public void SetRequestHeader(string name, string value) => _headers.Add((name, value));
 
         /// <summary>Sends at once; the operation is done when returned. A refused connection is a network error, code 0.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (uploadHandler != null)
+            _message.Content = new ByteArrayContent(uploadHandler?.data ?? new byte[0]);
+            foreach (var (name, value) in _headers)
             {
-                var content = new ByteArrayContent(uploadHandler.data);
-                if (_message.Content != null)
+                if (!_message.Headers.TryAddWithoutValidation(name, value))
                 {
-                    foreach (var header in _message.Content.Headers)
-                    {
-                        content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
+                    _message.Content.Headers.Remove(name);
+                    _message.Content.Headers.TryAddWithoutValidation(name, value);
                 }
-                _message.Content = content;
             }
             try
             {
