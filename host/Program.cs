@@ -71,6 +71,7 @@ namespace RocketMan.Host
 
         private static IEnumerable<string> Click(string name)
         {
+            Engine.Frame();
             var button = Engine.SceneObjects.Where(g => g.name == name && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.interactable);
             if (button == null)

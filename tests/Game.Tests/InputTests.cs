@@ -52,13 +52,13 @@ namespace RocketMan.Tests
             Assert.Equal(("0.10", "5.50", "2.00", "0.30"), Tuning());
 
             var x = X;
-            Do("tilt 0.5", "wait 0.3");
-            Assert.True(X > x + 1);
-            Assert.True(Player.transform.localScale.x > 0);
-            x = X;
             Do("tilt -0.5", "wait 0.3");
             Assert.True(X < x - 1);
             Assert.True(Player.transform.localScale.x < 0);
+            x = X;
+            Do("tilt 0.5", "wait 0.3");
+            Assert.True(X > x + 1);
+            Assert.True(Player.transform.localScale.x > 0);  // facing right, so the shot below stays on screen
             Do("tilt 0", "wait 0.3");
 
             var ground = Y;

@@ -26,11 +26,11 @@ namespace RocketMan.Tests
         public void HowToPlayDisablesTheMenuUntilClosed()
         {
             Load(RocketMan.Common.Scenes.MAIN_MENU);
-            Do("click howToPlayButton", "wait 0.1");
+            Do("click howToPlayButton");
             Assert.True(IsShown("howToPlayDialog"));
             Assert.All(MenuButtonsClickable(), Assert.False);
 
-            Do("click closeButton", "wait 0.1");
+            Do("click closeButton");                         // no wait: the click's frame starts the dialog
             Assert.False(IsShown("howToPlayDialog"));
             Assert.All(MenuButtonsClickable(), Assert.True);
         }
