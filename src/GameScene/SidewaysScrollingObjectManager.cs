@@ -31,18 +31,17 @@ namespace RocketMan.GameScene
         }
         
         /// <summary>
-        /// Relies on _spawnedObjects holding at least one object, so InitialiseSpawnedObjects must
-        /// never return an empty list.
+        /// Uses the last spawned object, or the spawnable object while none is left.
         /// </summary>
         protected virtual float MinimumSpawnInterval =>
-            Time.fixedDeltaTime * _spawnedObjects.Last().GetComponent<SpriteRenderer>().CrossoverTime(GameManager.UnscaledSpeed);
+            Time.fixedDeltaTime * (_spawnedObjects.LastOrDefault() ?? GetSpawnableObject()).GetComponent<SpriteRenderer>().CrossoverTime(GameManager.UnscaledSpeed);
 
         /// <summary>
         /// Scales the minimum by how many object widths fit on screen. Example: 10-unit screen and
         /// 2-unit sprite give 5x the minimum.
         /// </summary>
         protected virtual float MaximumSpawnInterval =>
-            MinimumSpawnInterval * (Camera.main.GetOrthographicBounds().size.x / _spawnedObjects.Last().GetComponent<SpriteRenderer>().bounds.size.x);
+            MinimumSpawnInterval * (Camera.main.GetOrthographicBounds().size.x / (_spawnedObjects.LastOrDefault() ?? GetSpawnableObject()).GetComponent<SpriteRenderer>().bounds.size.x);
 
         /// <summary>
         /// The delay shrinks as SpeedScale grows, so spawns come faster at higher speed.

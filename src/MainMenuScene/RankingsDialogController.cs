@@ -30,6 +30,7 @@ namespace RocketMan.MainMenuScene
                 Destroy(child.gameObject);
 
             leaderboard.SetActive(false);
+            fetchingResultsPlaceholderText.text = "Fetching results...";
             fetchingResultsPlaceholderText.enabled = true;
             FetchResults();
         }

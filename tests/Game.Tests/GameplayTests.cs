@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using RocketMan.Common;
+using RocketMan.GameScene;
 using RocketMan.GameScene.GamePlay;
 using UnityEngine;
 using UnityEngine.UI;
@@ -153,6 +154,18 @@ namespace RocketMan.Tests
             var (x, fastest) = (X(enemy), 1.2f * Number("speedText"));
             Do("wait 0.5");                                  // at 5 to 1.2 times the game speed
             Assert.InRange(x - X(enemy), System.Math.Min(5, fastest) / 2 - 0.1f, System.Math.Max(5, fastest) / 2 + 0.1f);
+
+            // Every lane blocked by other managers' objects before any enemy came: no enemy, and no error each frame.
+            Load(Scenes.GAME);
+            var lanes = (Dictionary<string, SpawnLane[]>)typeof(SidewaysScrollingObjectManager)
+                .GetField("_spawnLaneDictionary", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (var lane in lanes["POWER_UPS"].Concat(lanes["PLATFORMS"]))
+            {
+                lane.OccupiedByInstance = 1;
+            }
+            Do("wait 8");
+            Assert.Empty(Named("enemy"));
+            Assert.DoesNotContain(Log, l => l.StartsWith("error:"));
         }
 
         [Fact]

@@ -139,22 +139,20 @@ namespace RocketMan.Tests
         }
 
         [Fact]
-        public void ThrustLastsWhileAnyFingerStaysDown()
+        public void ThrustStopsWhenTheThrustFingerLiftsThoughALeftOneStays()
         {
             StartGame();
             var ground = Y;
             Do("touch 300 360", "touch 1000 360", "wait 0.2");
             Assert.True(Y > ground + 1);
             Input.SetTouches(new Vector2(300, 360));         // the right-half finger lifts, the left one stays
+            Do("wait 0.1");
             var y = Y;
-            Do("wait 0.2");
-            Assert.True(Y > y + 1);
+            Do("wait 0.1");
+            Assert.True(Y < y);
             Assert.Equal(0, Shots);
 
             Do("lift", "wait 0.1");
-            y = Y;
-            Do("wait 0.1");
-            Assert.True(Y < y);
             Assert.Equal(1, Shots);
         }
     }

@@ -69,9 +69,6 @@ namespace RocketMan.GameScene.GamePlay
 
         private void RemoveOldBullets()
         {
-            // The prefab width is used for all bullets, so upgraded bullets are judged by the
-            // unscaled width.
-            var bulletWidth = bulletPrefab.GetComponent<SpriteRenderer>().bounds.size.x;
             var cameraBounds = Camera.main.GetOrthographicBounds();
 
             // Iterates over a copy because matching bullets are removed from the list inside the
@@ -80,6 +77,8 @@ namespace RocketMan.GameScene.GamePlay
             {
                 var bulletPosition = bullet.GetComponent<Rigidbody2D>().position;
                 var bulletController = bullet.GetComponent<BulletController>();
+                // Each bullet's own width, so upgraded bullets are judged by their scaled width.
+                var bulletWidth = bullet.GetComponent<SpriteRenderer>().bounds.size.x;
                 
                 // A bullet counts as off screen only once its whole width is past the edge, and
                 // only on the side it is heading toward.

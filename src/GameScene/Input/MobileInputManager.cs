@@ -1,3 +1,4 @@
+using System.Linq;
 using RocketMan.Common;
 using RocketMan.GameScene.EventData;
 using UnityEngine;
@@ -109,9 +110,9 @@ namespace RocketMan.GameScene.Input
                 }
             }
 
-            // Disengages only when every finger is lifted, so a finger still on the left half
-            // keeps thrust on.
-            if (UnityEngine.Input.touchCount == 0 && _isThrustAreaTouched)
+            // Disengages once no finger remains in the thrust area, even while the left half is
+            // still touched.
+            if (_isThrustAreaTouched && !UnityEngine.Input.touches.Any(touch => touch.position.x > Screen.width / 2 && !pauseButton.Contains(touch.position)))
             {
                 _isThrustAreaTouched = false;
                 EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.ThrustDisengaged));
