@@ -77,13 +77,13 @@ namespace RocketMan.GameScene
             {
                 // Rounds the remaining seconds up so each whole second triggers one chime, e.g.
                 // 2.3 and 2.9 both give 3.
-                var intPart = int.Parse(System.Math.Ceiling((double)GameManager.SecondsTillGameStart).ToString());
+                var secondsLeft = (int)System.Math.Ceiling(GameManager.SecondsTillGameStart);
                 // The set is never cleared here, so each second's chime sounds at most once for
                 // this component's lifetime.
-                if (!_countdownChimesPlayed.Contains(intPart))
+                if (!_countdownChimesPlayed.Contains(secondsLeft))
                 {
                     fxSource.PlayOneShot(countdownTimerClip, countdownTimerVolume);
-                    _countdownChimesPlayed.Add(intPart);
+                    _countdownChimesPlayed.Add(secondsLeft);
                 }
             }
         }

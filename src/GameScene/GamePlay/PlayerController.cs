@@ -130,7 +130,7 @@ namespace RocketMan.GameScene.GamePlay
         {
             // ThrustEngaged always sets true; any other event routed here toggles the flag, so
             // engage and disengage events must alternate.
-            _isThrustEngaged = e.Type == RocketManEventType.ThrustEngaged ? _isThrustEngaged = true : !_isThrustEngaged;
+            _isThrustEngaged = e.Type == RocketManEventType.ThrustEngaged ? true : !_isThrustEngaged;
         }
 
         private void OnWeaponTriggerPulled(RocketManEvent e)
