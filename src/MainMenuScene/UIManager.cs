@@ -69,7 +69,7 @@ namespace RocketMan.MainMenuScene
             EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.ButtonClicked));
         }
 
-        private void OnRankingsDialogClosed(RocketManEvent arg0)
+        private void OnRankingsDialogClosed(RocketManEvent e)
         {
             EnableButtons();
             EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.ButtonClicked));
