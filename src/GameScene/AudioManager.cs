@@ -40,7 +40,7 @@ namespace RocketMan.GameScene
             EventManager.RegisterListener(RocketManEventType.WindStoppedBlowing, OnWindStoppedBlowing);
             // Requires an object tagged Player with a PlayerController in the scene; otherwise
             // this throws before any frame runs.
-            _player = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>();
+            _player = GameObject.FindGameObjectWithTag(Tags.PLAYER).GetComponent<PlayerController>();
         }
         /// <summary>
         /// Listeners must be removed so the event manager does not call into a destroyed component.

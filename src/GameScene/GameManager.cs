@@ -20,7 +20,7 @@ namespace RocketMan.GameScene
         {
             get
             {
-                return Score > PlayerPrefs.GetFloat("HighScore", 0f);
+                return Score > PlayerPrefs.GetFloat(PlayerPrefKeys.HIGH_SCORE, 0f);
             }
         }
 
@@ -143,7 +143,7 @@ namespace RocketMan.GameScene
             {
                 DeviceId = SystemInfo.deviceUniqueIdentifier,
                 Country = PreciseLocale.GetRegion(),
-                PlayerInitials = PlayerPrefs.GetString("Initials"),
+                PlayerInitials = PlayerPrefs.GetString(PlayerPrefKeys.PLAYER_INITIALS),
                 Score = Score
             };
 
@@ -243,14 +243,14 @@ namespace RocketMan.GameScene
         {
             // The last score is stored before the high-score check, and the comparison is made
             // against the stored high score.
-            PlayerPrefs.SetFloat("LastScore", Score);
+            PlayerPrefs.SetFloat(PlayerPrefKeys.LAST_SCORE, Score);
 
             if (IsHighScoreBeaten)
             {
-                PlayerPrefs.SetFloat("HighScore", Score);
+                PlayerPrefs.SetFloat(PlayerPrefKeys.HIGH_SCORE, Score);
             }
 
-            SceneManager.LoadScene("MainMenuScene");
+            SceneManager.LoadScene(Scenes.MAIN_MENU);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace RocketMan.GameScene.GamePlay
         {
             // The bullet hit event is raised first so the bullet manager removes the bullet before
             // this enemy starts to explode.
-            if(collision.gameObject.layer == LayerMask.NameToLayer("Bullet"))
+            if(collision.gameObject.layer == LayerMask.NameToLayer(Layers.BULLET))
             {
                 var enemyHitEventData = new EnemyHitEventData()
                 {
@@ -59,7 +59,7 @@ namespace RocketMan.GameScene.GamePlay
 
                 Explode();
             }
-            else if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
+            else if (collision.gameObject.layer == LayerMask.NameToLayer(Layers.PLAYER))
             {
                 EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.EnemyHitByPlayer));
 

@@ -16,7 +16,7 @@ namespace RocketMan.GameScene.GamePlay
         /// The interval base is drawn at random once, between 2 and 4.
         /// </summary>
         public EnemyManager() : base(
-            "ENEMIES", 
+            SpawnerIds.ENEMY_SPAWNER, 
             _random.NextFloat(2f, 4f))
             { }
 

@@ -13,7 +13,7 @@ namespace RocketMan.GameScene.GamePlay
         public GameObject platformPrefab;
 
         public PlatformManager() : 
-            base("PLATFORMS")
+            base(SpawnerIds.PLATFORM_SPAWNER)
         { }
 
         protected override GameObject GetSpawnableObject()
@@ -25,7 +25,7 @@ namespace RocketMan.GameScene.GamePlay
         {
             // Padding is the player's height plus 0.2, keeping space for the player next to the
             // screen edge.
-            var playerHeight = GameObject.FindGameObjectWithTag("Player").GetComponent<SpriteRenderer>().bounds.size.y;
+            var playerHeight = GameObject.FindGameObjectWithTag(Tags.PLAYER).GetComponent<SpriteRenderer>().bounds.size.y;
 
             return playerHeight + 0.2f;
         }
@@ -34,7 +34,7 @@ namespace RocketMan.GameScene.GamePlay
         {
             // Each platform already in the scene marks every lane its vertical span overlaps, so
             // new spawns stay clear of it.
-            var preExisting = GameObject.FindGameObjectsWithTag("Platform").ToList();
+            var preExisting = GameObject.FindGameObjectsWithTag(Tags.PLATFORM).ToList();
 
             foreach (var platform in preExisting)
             {

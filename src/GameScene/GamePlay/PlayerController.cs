@@ -244,7 +244,7 @@ namespace RocketMan.GameScene.GamePlay
         {
             // Player-platform collisions are ignored unless standing on one, so the player can fly
             // up through platforms and the landing is handled by the linecasts.
-            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Player"), LayerMask.NameToLayer("Platform"), _state != PlayerState.OnPlatform);
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(Layers.PLAYER), LayerMask.NameToLayer(Layers.PLATFORM), _state != PlayerState.OnPlatform);
         }
 
         private void UpdateAnimator()
@@ -366,8 +366,8 @@ namespace RocketMan.GameScene.GamePlay
                 Vector2 bottomRight = new Vector2(worldBounds.max.x, worldBounds.min.y);
                 Vector2 bottomLeft2 = new Vector2(bottomLeft.x, bottomLeft.y + (yMovement * Time.fixedDeltaTime));
                 Vector2 bottomRight2 = new Vector2(bottomRight.x, bottomRight.y + (yMovement * Time.fixedDeltaTime));
-                RaycastHit2D leftHit = Physics2D.Linecast(bottomLeft, bottomLeft2, 1 << LayerMask.NameToLayer("Platform"));
-                RaycastHit2D rightHit = Physics2D.Linecast(bottomRight, bottomRight2, 1 << LayerMask.NameToLayer("Platform"));
+                RaycastHit2D leftHit = Physics2D.Linecast(bottomLeft, bottomLeft2, 1 << LayerMask.NameToLayer(Layers.PLATFORM));
+                RaycastHit2D rightHit = Physics2D.Linecast(bottomRight, bottomRight2, 1 << LayerMask.NameToLayer(Layers.PLATFORM));
                 if (leftHit)
                 {
                     // The drop is shortened to the hit distance, converted back to a per-second
@@ -424,8 +424,8 @@ namespace RocketMan.GameScene.GamePlay
             var bottomRight = new Vector2(worldBounds.max.x, worldBounds.min.y);
             // Probes 0.1 units below each bottom corner; either corner touching a platform counts
             // as standing.
-            bool isOnPlatform = Physics2D.Linecast(bottomLeft, new Vector2(bottomLeft.x, bottomLeft.y - 0.1f), 1 << LayerMask.NameToLayer("Platform"))
-                || Physics2D.Linecast(bottomRight, new Vector2(bottomRight.x, bottomRight.y - 0.1f), 1 << LayerMask.NameToLayer("Platform"));
+            bool isOnPlatform = Physics2D.Linecast(bottomLeft, new Vector2(bottomLeft.x, bottomLeft.y - 0.1f), 1 << LayerMask.NameToLayer(Layers.PLATFORM))
+                || Physics2D.Linecast(bottomRight, new Vector2(bottomRight.x, bottomRight.y - 0.1f), 1 << LayerMask.NameToLayer(Layers.PLATFORM));
             return isOnPlatform;
         }
 

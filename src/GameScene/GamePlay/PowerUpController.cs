@@ -40,7 +40,7 @@ namespace RocketMan.GameScene.GamePlay
 
         private void OnTriggerEnter2D(Collider2D collision)
         {
-            if (collision.gameObject.layer == LayerMask.NameToLayer("Player"))
+            if (collision.gameObject.layer == LayerMask.NameToLayer(Layers.PLAYER))
             {
                 // Power-up will be destroyed by the Power-Up manager. Simpler and centralised destroy and respawn
                 // strategy to avoid issues and complexities.

@@ -17,7 +17,7 @@ namespace RocketMan.GameScene.GamePlay
         protected override float MinimumSpawnInterval { get { return 5f; } }
         protected override float MaximumSpawnInterval { get { return 12f; } }
 
-        public PowerUpManager() : base("POWER_UPS", _random.NextFloat(2f, 5f))
+        public PowerUpManager() : base(SpawnerIds.POWER_UP_SPAWNER, _random.NextFloat(2f, 5f))
         {
         }
 

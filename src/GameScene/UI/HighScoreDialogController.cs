@@ -43,7 +43,7 @@ namespace RocketMan.GameScene.UI
 
             // Saved initials are read without a length check; a stored value shorter than three
             // characters would make the Substring calls below throw.
-            var initials = PlayerPrefs.GetString("Initials", string.Empty);
+            var initials = PlayerPrefs.GetString(PlayerPrefKeys.PLAYER_INITIALS, string.Empty);
 
             if (initials != string.Empty)
             {
@@ -117,7 +117,7 @@ namespace RocketMan.GameScene.UI
             var initials = this.letterOneText.text + this.letterTwoText.text + this.letterThreeText.text;
             // The initials are stored before the save request is raised, so they are remembered
             // even if the save fails.
-            PlayerPrefs.SetString("Initials", initials);
+            PlayerPrefs.SetString(PlayerPrefKeys.PLAYER_INITIALS, initials);
 
             // The request event carries no initials; whoever handles it must read them from the
             // Initials preference set just above.
