@@ -100,7 +100,7 @@ namespace RocketMan.GameScene.Input
                 {
                     // Touches on the pause button are excluded so pausing does not also engage
                     // thrust.
-                    if (touch.position.x > Screen.width / 2 && !pauseButton.Contains(touch.position))
+                    if (IsInThrustArea(touch))
                     {
                         _isThrustAreaTouched = true;
                         EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.ThrustEngaged));
@@ -112,11 +112,19 @@ namespace RocketMan.GameScene.Input
 
             // Disengages once no finger remains in the thrust area, even while the left half is
             // still touched.
-            if (_isThrustAreaTouched && !UnityEngine.Input.touches.Any(touch => touch.position.x > Screen.width / 2 && !pauseButton.Contains(touch.position)))
+            if (_isThrustAreaTouched && !UnityEngine.Input.touches.Any(IsInThrustArea))
             {
                 _isThrustAreaTouched = false;
                 EventManager.TriggerEvent(new RocketManEvent(RocketManEventType.ThrustDisengaged));
             }
+        }
+
+        /// <summary>
+        /// The right half of the screen outside the pause button.
+        /// </summary>
+        private bool IsInThrustArea(Touch touch)
+        {
+            return touch.position.x > Screen.width / 2 && !pauseButton.Contains(touch.position);
         }
     }
 }
