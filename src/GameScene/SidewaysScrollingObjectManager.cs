@@ -31,17 +31,19 @@ namespace RocketMan.GameScene
         }
         
         /// <summary>
-        /// Uses the last spawned object, or the spawnable object while none is left.
+        /// The last spawned object's sprite, or the spawnable object's while none is left.
         /// </summary>
+        private SpriteRenderer LastSprite => (_spawnedObjects.LastOrDefault() ?? GetSpawnableObject()).GetComponent<SpriteRenderer>();
+
         protected virtual float MinimumSpawnInterval =>
-            Time.fixedDeltaTime * (_spawnedObjects.LastOrDefault() ?? GetSpawnableObject()).GetComponent<SpriteRenderer>().CrossoverTime(GameManager.UnscaledSpeed);
+            Time.fixedDeltaTime * LastSprite.CrossoverTime(GameManager.UnscaledSpeed);
 
         /// <summary>
         /// Scales the minimum by how many object widths fit on screen. Example: 10-unit screen and
         /// 2-unit sprite give 5x the minimum.
         /// </summary>
         protected virtual float MaximumSpawnInterval =>
-            MinimumSpawnInterval * (Camera.main.GetOrthographicBounds().size.x / (_spawnedObjects.LastOrDefault() ?? GetSpawnableObject()).GetComponent<SpriteRenderer>().bounds.size.x);
+            MinimumSpawnInterval * (Camera.main.GetOrthographicBounds().size.x / LastSprite.bounds.size.x);
 
         /// <summary>
         /// The delay shrinks as SpeedScale grows, so spawns come faster at higher speed.
